@@ -16,11 +16,17 @@ namespace KactusDiscovery
         public T Channel { get; private set; }
 
         public ServiceWrapper(string valueA, string valueB) {
-            ChannelFactory<T> factory = new ChannelFactory<T>(Binding(), new EndpointAddress(Address(valueA, valueB)));
-            PassKnownTypes(factory.Endpoint);
+            ChannelFactory<T> factory = new ChannelFactory<T>(ServiceWrapper.Binding(), new EndpointAddress(ServiceWrapper.Address(valueA, valueB)));
+            ServiceWrapper.PassKnownTypes(factory.Endpoint);
             Channel = factory.CreateChannel();
         }
+    }
 
+    /// <summary>
+    /// What the client channel and the host of the contract share.
+    /// </summary>
+    public static class ServiceWrapper
+    {
         // No Windows stream security on Mono.
         public static NetTcpBinding Binding() {
             return new NetTcpBinding(SecurityMode.None);
