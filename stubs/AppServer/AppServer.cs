@@ -13,7 +13,8 @@ using KNmCactiBD.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    // Mono's host sends a fault's own message only where exception details are included.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServer : IKNmCactiWCF
     {
         string user;
@@ -61,6 +62,9 @@ namespace AppServer
 
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData) {
             Provider("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
+            if (CommandText == null) {
+                throw new FaultException("AS_GetRecords: no command text was given");
+            }
             RecsOut = Params.Length;
             return Params;
         }
