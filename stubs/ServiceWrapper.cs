@@ -7,7 +7,6 @@ using System.Linq;
 using System.Runtime.Serialization;
 using System.ServiceModel;
 using System.ServiceModel.Description;
-using System.Xml;
 
 namespace KactusDiscovery
 {
@@ -56,10 +55,6 @@ namespace KactusDiscovery
             }
 
             public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes) {
-                return new DataContractSerializer(type, name, ns, knownTypes.Union(operation.KnownTypes));
-            }
-
-            public override XmlObjectSerializer CreateSerializer(Type type, XmlDictionaryString name, XmlDictionaryString ns, IList<Type> knownTypes) {
                 return new DataContractSerializer(type, name, ns, knownTypes.Union(operation.KnownTypes));
             }
         }
