@@ -4,53 +4,44 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using System.Threading;
 using Xunit;
 
 namespace KNmCactiBD.Tests
 {
     /// <summary>
-    /// Hosts the stand-in application server on a free loopback port, and keeps what it prints.
+    /// Each test hosts the stand-in application server on a free loopback port of its own, and
+    /// reads what it prints.
     /// </summary>
-    public class StandInServer : IDisposable
+    public class KNmCactiTests : IDisposable
     {
-        public readonly int Port;
-        public readonly StringWriter Printed = new StringWriter();
+        static readonly StringWriter Printed = new StringWriter();
+        readonly int port;
         ServiceHost host;
 
-        public StandInServer() {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            Port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+        static KNmCactiTests() {
             Console.SetOut(TextWriter.Synchronized(Printed));
-            // Client and stand-in share this process, and Mono's WCF holds pool threads while it
-            // waits: without room for both, a call now and then stalls.
-            ThreadPool.SetMinThreads(50, 50);
-            host = AppServer.AppServer.Open(Port);
         }
 
-        public void Restart() {
+        public KNmCactiTests() {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            host = AppServer.AppServer.Open(port);
+        }
+
+        void Restart() {
             host.Close();
-            host = AppServer.AppServer.Open(Port);
+            host = AppServer.AppServer.Open(port);
         }
 
         public void Dispose() {
             host.Close();
         }
-    }
-
-    public class KNmCactiTests : IClassFixture<StandInServer>
-    {
-        readonly StandInServer server;
-
-        public KNmCactiTests(StandInServer server) {
-            this.server = server;
-        }
 
         KNmCacti Connect(string user = "ana") {
             KNmCacti cacti = new KNmCacti();
-            cacti.Set_Appserver("localhost", server.Port.ToString());
+            cacti.Set_Appserver("localhost", port.ToString());
             object dataOut;
             string error;
             cacti.ProgramLogin(new object[] { user }, out dataOut, out error);
@@ -58,13 +49,13 @@ namespace KNmCactiBD.Tests
         }
 
         string PrintedSince(int start) {
-            return server.Printed.ToString().Substring(start);
+            return Printed.ToString().Substring(start);
         }
 
         [Fact]
         public void SetAppserverConnectsAndTheServerDateArrives() {
             using (KNmCacti cacti = new KNmCacti()) {
-                cacti.Set_Appserver("localhost", server.Port.ToString());
+                cacti.Set_Appserver("localhost", port.ToString());
                 Assert.InRange(cacti.BuscarFechaServidor(), DateTime.Now.AddMinutes(-1), DateTime.Now.AddMinutes(1));
             }
         }
@@ -95,7 +86,7 @@ namespace KNmCactiBD.Tests
         [Fact]
         public void ActualizarSalidasAsignaEmpresaAndAS_ExecuteReachTheServer() {
             using (KNmCacti cacti = Connect()) {
-                int start = server.Printed.ToString().Length;
+                int start = Printed.ToString().Length;
                 cacti.ActualizarSalidas("PRG01");
                 cacti.AsignaEmpresa(new object[] { "EMP9" });
                 object parameters = "p", ownerData = null;
@@ -188,8 +179,8 @@ namespace KNmCactiBD.Tests
         public void AfterADropAS_GetRecordsReconnectsAndReplaysTheLogin() {
             using (KNmCacti cacti = Connect("ana"))
             using (KNmCacti refused = Connect("")) {
-                server.Restart();
-                int start = server.Printed.ToString().Length, recsOut;
+                Restart();
+                int start = Printed.ToString().Length, recsOut;
                 object ownerData = null, parameters = new object[] { "a" };
                 Assert.Equal(new object[] { "a" }, cacti.AS_GetRecords("dspEmpleados", -1, out recsOut, 0, "", ref parameters, ref ownerData));
                 Assert.Contains("[ana@] ProgramLogin(ana)", PrintedSince(start));
@@ -202,7 +193,7 @@ namespace KNmCactiBD.Tests
         [Fact]
         public void ADroppedLoginAnswersZeroWithTheMessage() {
             using (KNmCacti cacti = Connect()) {
-                server.Restart();
+                Restart();
                 object dataOut;
                 string error;
                 Assert.Equal(0, cacti.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
