@@ -41,7 +41,6 @@ namespace KNmCactiBD
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData) {
             object dtobj;
             object dtobj2;
-            object dtobj3;
             try {
                 dtobj = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result is handed to COM as DBNull, so the client receives an empty
@@ -61,13 +60,11 @@ namespace KNmCactiBD
                     return System.DBNull.Value;
                 }
                 return dtobj2;
-            } catch(System.TimeoutException) {
+            } catch(System.TimeoutException Ex) {
+                // The server may have applied the delta before the reply timed out, so it is not
+                // sent again: the channel is rebuilt and the client is told.
                 InicializaServer();
-                dtobj3 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (dtobj3 == null) {
-                    return System.DBNull.Value;
-                }
-                return dtobj3;
+                throw new COMException(Ex.GetType().FullName + Message);
             } catch (System.Exception ex) {
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
@@ -338,9 +335,6 @@ namespace KNmCactiBD
             object[] pIN2, arrOut2;
             int retorno2;
 
-            object[] pIN3, arrOut3;
-            int retorno3;
-
             try {
                 // The cast is inside the try, so a non-array input surfaces as a COMException
                 // carrying the type name.
@@ -358,12 +352,11 @@ namespace KNmCactiBD
                 retorno2 = com.EjecutarSQL(pIN2, out arrOut2, out pStError);
                 pDataOUT = arrOut2;
                 return retorno2;
-            } catch (System.TimeoutException) {
+            } catch (System.TimeoutException Ex) {
+                // As in AS_ApplyUpdates, a statement the server may already have run is not sent
+                // again after a timeout.
                 InicializaServer();
-                pIN3 = (object[])pDataIN;
-                retorno3 = com.EjecutarSQL(pIN3, out arrOut3, out pStError);
-                pDataOUT = arrOut3;
-                return retorno3;
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             } catch (System.Exception ex) {
                 throw new COMException(ex.GetType().FullName + "  " + ex.Message);
             }
@@ -380,8 +373,8 @@ namespace KNmCactiBD
         private void InicializaServer() {
             Set_Appserver(g_valueA, g_valueB);
             // Only a return of 1 counts as a failed login. A connection or timeout failure during
-            // the replay returns 0 from ProgramLogin, so the caller goes on to its single retry
-            // anyway.
+            // the replay returns 0 from ProgramLogin, so the caller goes on anyway, to its single
+            // retry where it has one.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) {
                 throw new COMException(g_Txterror);
             }
@@ -390,8 +383,11 @@ namespace KNmCactiBD
         public void Set_Appserver(string valueA, string valueB) {
             g_valueA = valueA;
             g_valueB = valueB;
-            // Every call replaces the channel without closing the previous one. The values are
-            // kept so InicializaServer can rebuild it later.
+            // Every call aborts the previous channel and replaces it. The values are kept so
+            // InicializaServer can rebuild it later.
+            if (com != null) {
+                ((IClientChannel)com).Abort();
+            }
             com = (new ServiceWrapper<KNmCactiBD.ServiceReference.IKNmCactiWCF>(valueA,valueB).Channel);
         }
 

@@ -108,7 +108,7 @@ namespace KNmCactiBD.Tests
         }
 
         [Fact]
-        public void EjecutarSQLAnswersAndANonArrayFailsAsComException() {
+        public void EjecutarSQLAnswersANonArrayFailsAsComExceptionAndATimeoutIsNotSentAgain() {
             using (KNmCacti cacti = Connect()) {
                 object dataOut;
                 string error;
@@ -116,6 +116,11 @@ namespace KNmCactiBD.Tests
                 Assert.Equal(new object[] { "SELECT 1" }, dataOut);
                 Assert.Equal("", error);
                 Assert.Throws<COMException>(() => cacti.EjecutarSQL("SELECT 1", out dataOut, out error));
+                Restart();
+                int start = Printed.ToString().Length;
+                Assert.Throws<COMException>(() => cacti.EjecutarSQL(new object[] { "UPDATE t" }, out dataOut, out error));
+                Assert.DoesNotContain("EjecutarSQL", PrintedSince(start));
+                Assert.Equal(1, cacti.EjecutarSQL(new object[] { "UPDATE t" }, out dataOut, out error));
             }
         }
 
@@ -136,12 +141,17 @@ namespace KNmCactiBD.Tests
         }
 
         [Fact]
-        public void AS_ApplyUpdatesHandsANullAnswerBackAsDBNull() {
+        public void AS_ApplyUpdatesHandsANullAnswerBackAsDBNullAndATimeoutIsNotSentAgain() {
             using (KNmCacti cacti = Connect()) {
                 int errorCount;
                 object ownerData = null;
                 Assert.Equal(DBNull.Value, cacti.AS_ApplyUpdates("dspEmpleados", new object[] { 1 }, 0, out errorCount, ref ownerData));
                 Assert.Equal(0, errorCount);
+                Restart();
+                int start = Printed.ToString().Length;
+                Assert.Throws<COMException>(() => cacti.AS_ApplyUpdates("dspEmpleados", new object[] { 1 }, 0, out errorCount, ref ownerData));
+                Assert.DoesNotContain("AS_ApplyUpdates", PrintedSince(start));
+                Assert.Equal(DBNull.Value, cacti.AS_ApplyUpdates("dspEmpleados", new object[] { 1 }, 0, out errorCount, ref ownerData));
             }
         }
 
