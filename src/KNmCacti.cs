@@ -206,9 +206,9 @@ namespace KNmCactiBD
                 // the same data, even if this call fails.
                 g_data_in = p_data_in;
                 object[] arrProgramLogin = (object[])p_data_in;
-                object[] arrProgramLogout = null;
-                int retorno = com.ProgramLogin(arrProgramLogin, out arrProgramLogout, out p_txtError);
-                p_data_out = arrProgramLogout;
+                object[] arrOut = null;
+                int retorno = com.ProgramLogin(arrProgramLogin, out arrOut, out p_txtError);
+                p_data_out = arrOut;
                 return retorno;
             } catch (FaultException Ex) {
                throw new COMException(Ex.Message);
