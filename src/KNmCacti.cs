@@ -299,8 +299,7 @@ namespace KNmCactiBD
         public int GenerarRMT(object pDataIN) {
             try {
                 object[] pIN = (object[])pDataIN;
-                int retorno = com.GenerarRMT(pIN);
-                return retorno;
+                return com.GenerarRMT(pIN);
             } catch (FaultException Ex) {
                 throw new COMException(Ex.Message);
             } catch (System.ServiceModel.CommunicationException Ex) {
@@ -388,7 +387,7 @@ namespace KNmCactiBD
             if (com != null) {
                 ((IClientChannel)com).Abort();
             }
-            com = (new ServiceWrapper<KNmCactiBD.ServiceReference.IKNmCactiWCF>(valueA,valueB).Channel);
+            com = new ServiceWrapper<KNmCactiBD.ServiceReference.IKNmCactiWCF>(valueA,valueB).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e) {
